@@ -203,17 +203,21 @@ public class scrMAIN : MonoBehaviour {
         sprPlus.position = new Vector2(OT.view.position.x + 200 * CUI.kx, OT.view.position.y + 350 * CUI.ky);
         sprMinus.position = new Vector2(OT.view.position.x - 200 * CUI.kx, OT.view.position.y + 350 * CUI.ky);
 
+        SetRank();
+        mStatus = 0;
+        mStartTime = Time.time;
+        // The dice spins for 5 s; Update freezes the face for the last 2.5 s.
+        mEndTime = mStartTime + 5;
+        sprDice.visible = true;
+    }
+
+    void SetRank() {
         // Ties count as ahead, so with two AIs strictly behind the human, r is 2.
         int r = 4;
         for (int i = 0; i < 4; i++) {
             if (i != 3 && mPlayers[i].mPos < mPlayers[3].mPos) --r;
         }
         txtRus.text = "ВЫ " + r + "Й";
-        mStatus = 0;
-        mStartTime = Time.time;
-        // The dice spins for 5 s; Update freezes the face for the last 2.5 s.
-        mEndTime = mStartTime + 5;
-        sprDice.visible = true;
     }
 
     void MovePlayer() {
@@ -341,6 +345,8 @@ public class scrMAIN : MonoBehaviour {
             StartDice();
         }
         else {
+            // The rank is set again here, as the last AI has moved since its roll.
+            SetRank();
             ShowInfo(true);
             mStatus = 2;
         }

@@ -56,7 +56,7 @@ public class scrSTART : MonoBehaviour {
 		tween.onTweenFinish = TweenFinish;
 
 	}
-	void TweenFinish(OTTween tween){
+	void TweenFinish(OTTween finished){
 		string txt ="НОВОСТИ news.example\n\n"+CUI.er(news);
 		// Each '|' in the downloaded text becomes a line break.
 		txt = txt.Replace('|','\n');
