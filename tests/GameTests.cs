@@ -102,7 +102,7 @@ public class GameTests {
         Roll(1);
         Roll(4);
         Assert.Equal(new[] { 3, 1, 4 }, new[] { p[0].mPos, p[1].mPos, p[2].mPos });
-        Assert.Equal(new Vector2((scrMAIN.points[4, 0] - 480), (scrMAIN.points[4, 1] + 800)), p[2].mSpr.position);
+        Assert.Equal(new Vector2(scrMAIN.points[4, 0] + scrMAIN.POINTS_DX, scrMAIN.points[4, 1] + scrMAIN.POINTS_DY), p[2].mSpr.position);
         // Human at 3: the tie with player 0 and player 2 count as ahead, player 1 is behind.
         Assert.True(Get<OTObject>("txtRUS").visible);
         Assert.Equal("ВЫ 3Й", Get<OTTextSprite>("txtRUS").text);
