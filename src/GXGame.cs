@@ -39,7 +39,7 @@ public static class GXGame
             IList<Storage.JSONDocument> mdocDoc = jsonDoc.GetJsonDocList();
             string mailDoc = mdocDoc[0].GetJsonDoc();
             var node = JSON.Parse(mailDoc);
-            return node[field].ToString();
+            return node[field].Value;
         }
         catch(App42Exception ex ) {
             return NIL;

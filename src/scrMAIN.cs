@@ -97,8 +97,8 @@ public class scrMAIN : MonoBehaviour {
 
         try {
             GXGame.InitCloud();
-            // The stored count comes back JSON-quoted: "41" is trimmed, parsed and written back as
-            // 42. NIL skips the update; any other failure is logged and startup continues.
+            // The stored count, "41" say, is parsed and written back as 42. NIL skips the update; any
+            // other failure is logged and startup continues.
             string tStats = GXGame.loadField("game_stat", "game_id", "id_gvars", "stat");
             if (tStats != GXGame.NIL) {
                 int sIns = int.Parse(tStats.Trim(new char[] { '"' }));

@@ -22,7 +22,7 @@ public class scrSTART : MonoBehaviour {
 		try{
 			GXGame.InitCloud();
 
-			news = GXGame.loadField("game_news","game_id","any","news").Trim('"');
+			news = GXGame.loadField("game_news","game_id","any","news");
 			if (news!="-"){
 				Debug.Log(news);
 				Debug.Log(CUI.er(news));

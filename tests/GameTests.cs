@@ -56,13 +56,14 @@ public class GameTests {
 
     [Fact]
     public void SplashShowsTheNewsThenLoadsMain() {
-        Store("game_news", "[{\"game_id\": \"any\", \"news\": \"" + CUI.re("Ход 1|Go!") + "\"}]");
+        // The stored text ends with a quote mark, escaped in the JSON.
+        Store("game_news", "[{\"game_id\": \"any\", \"news\": \"" + CUI.re("Ход 1|Go \"1\"").Replace("\"", "\\\"") + "\"}]");
         host.Frame();
         Assert.False(Get<OTObject>("sprLogo").visible);
         host.Wait(7.1f);
         Assert.True(Get<OTObject>("sprLogo").visible);
         Assert.True(Get<OTObject>("txtRUS").visible);
-        Assert.Equal(CUI.r2u("НОВОСТИ news.example\n\nХод 1\nGo!"), Get<OTTextSprite>("txtRUS").text);
+        Assert.Equal(CUI.r2u("НОВОСТИ news.example\n\nХод 1\nGo \"1\""), Get<OTTextSprite>("txtRUS").text);
         host.Wait(6.8f);
         Assert.Equal("START", host.scene);
         host.Wait(0.2f);

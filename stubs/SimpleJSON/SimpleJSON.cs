@@ -1,5 +1,6 @@
 // Replacement of the SimpleJSON library, handing on to System.Text.Json: only the members that
-// src/ calls. A node's ToString() is its JSON text, so a string keeps its quotes.
+// src/ calls. A node's ToString() is its JSON text, so a string keeps its quotes; its Value is the
+// plain string.
 using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Text.Json.Nodes;
@@ -18,6 +19,10 @@ namespace SimpleJSON {
 
         public JSONNode this[string key] {
             get { return new JSONNode(node[key]); }
+        }
+
+        public string Value {
+            get { return node.ToString(); }
         }
 
         public override string ToString() {
