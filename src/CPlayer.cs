@@ -25,10 +25,10 @@ public class CPlayer {
     }
 
     /// <summary>
-    /// Offsets must match scrMAIN.POINTS_DX/DY. CUI.Init must run first, or the scale stays 1.
+    /// CUI.Init must run first, or the scale stays 1.
     /// </summary>
     internal void SetTo(int pos) {
         mPos = pos;
-        mSpr.position = new Vector2((scrMAIN.points[pos, 0] - 480) * CUI.kx, (scrMAIN.points[pos, 1] + 800) * CUI.ky);
+        mSpr.position = new Vector2((scrMAIN.points[pos, 0] + scrMAIN.POINTS_DX) * CUI.kx, (scrMAIN.points[pos, 1] + scrMAIN.POINTS_DY) * CUI.ky);
     }
 }

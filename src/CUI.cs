@@ -15,8 +15,8 @@ public static class CUI {
     /// 2.4.
     /// </summary>
     internal static void Init(int w, int h) {
-        kx = w * 1.0f / 480;
-        ky = h * 1.0f / 800;
+        kx = w * 1.0f / SCR_WIDTH;
+        ky = h * 1.0f / SCR_HEIGHT;
     }
 
     /// <summary>

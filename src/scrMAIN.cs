@@ -11,14 +11,13 @@ public class scrMAIN : MonoBehaviour {
     const float SPEED = 10;
     const int MAX_PLAYERS = 4;
     /// <summary>
-    /// Must stay 3: CurrentPlayerIsAI, ShowInfo and StartDice hard-code index 3 as the human.
+    /// The human plays token t4; the other players are AIs.
     /// </summary>
     const int HUMAN_NUM = 3;
     const int TRACE_LEN = 121;
 
     /// <summary>
-    /// The same offsets are hard-coded in CPlayer.SetTo; both must agree or tokens jump when a step
-    /// ends.
+    /// Offsets from a row of points to the screen, used by CPlayer.SetTo and PlayerMoved alike.
     /// </summary>
     public const int POINTS_DX = -480;
     public const int POINTS_DY = +800;
@@ -69,10 +68,10 @@ public class scrMAIN : MonoBehaviour {
         txtRus.visible = show;
         if (show) {
             // The heart icons always show the human's hearts, whoever moves.
-            if (mPlayers[3].mHearts == 2) {
+            if (mPlayers[HUMAN_NUM].mHearts == 2) {
                 sprS1.visible = sprS2.visible = true;
             }
-            else if (mPlayers[3].mHearts == 1) {
+            else if (mPlayers[HUMAN_NUM].mHearts == 1) {
                 sprS1.visible = true;
                 sprS2.visible = false;
             }
@@ -149,12 +148,12 @@ public class scrMAIN : MonoBehaviour {
         sprMinus = OT.ObjectByName("sprMinus") as OTSprite;
         sprMinus.size = new Vector2(sprMinus.size.x * DX * CUI.kx, sprMinus.size.y * DX * CUI.ky);
         sprMinus.onInput = OnInputMinus;
-        for (int i = 1; i <= 4; i++) {
+        for (int i = 1; i <= MAX_PLAYERS; i++) {
             OTSprite p = OT.ObjectByName("t" + i.ToString()) as OTSprite;
             p.size = new Vector2(p.size.x * DX * CUI.kx, p.size.y * DX * CUI.ky);
             mPlayers[i - 1] = new CPlayer(p);
             // Token t4 is the human; it pulses colour and size forever.
-            if (i - 1 == 3) {
+            if (i - 1 == HUMAN_NUM) {
                 new OTTween(p, 3.00f, OTEasing.Linear)
                     .Tween("tintColor", new Color(1.0f, UnityEngine.Random.value, UnityEngine.Random.value))
                     .Tween("size", new Vector2(p.size.x * 1.3f, p.size.y * 1.3f))
@@ -165,7 +164,7 @@ public class scrMAIN : MonoBehaviour {
         NewGame();
 
         // The camera follows the human token.
-        OT.view.movementTarget = mPlayers[3].mSpr.gameObject;
+        OT.view.movementTarget = mPlayers[HUMAN_NUM].mSpr.gameObject;
         OT.view.zoom = -0.2f;
 
         Screen.sleepTimeout = SleepTimeout.NeverSleep;
@@ -207,26 +206,26 @@ public class scrMAIN : MonoBehaviour {
         mStatus = 0;
         mStartTime = Time.time;
         // The dice spins for 5 s; Update freezes the face for the last 2.5 s.
-        mEndTime = mStartTime + 5;
+        mEndTime = mStartTime + DICE_ROTATION;
         sprDice.visible = true;
     }
 
     void SetRank() {
         // Ties count as ahead, so with two AIs strictly behind the human, r is 2.
-        int r = 4;
-        for (int i = 0; i < 4; i++) {
-            if (i != 3 && mPlayers[i].mPos < mPlayers[3].mPos) --r;
+        int r = MAX_PLAYERS;
+        for (int i = 0; i < MAX_PLAYERS; i++) {
+            if (i != HUMAN_NUM && mPlayers[i].mPos < mPlayers[HUMAN_NUM].mPos) --r;
         }
         txtRus.text = "ВЫ " + r + "Й";
     }
 
     void MovePlayer() {
         mStartTime = Time.time;
-        mEndTime = mStartTime + 4;
+        mEndTime = mStartTime + MOVE_DURATION;
     }
 
     bool CurrentPlayerIsAI() {
-        return mN != 3;
+        return mN != HUMAN_NUM;
     }
 
     void Update() {
@@ -404,7 +403,7 @@ public class scrMAIN : MonoBehaviour {
             dx = 0;
         }
         else if (nx < mPlayers[mN].mSpr.position.x) {
-            dx = -10 * CUI.kx;
+            dx = -SPEED * CUI.kx;
         }
         else if (nx > mPlayers[mN].mSpr.position.x) {
             dx = SPEED * CUI.kx;
@@ -414,7 +413,7 @@ public class scrMAIN : MonoBehaviour {
             dy = 0;
         }
         else if (ny < mPlayers[mN].mSpr.position.y) {
-            dy = -10 * CUI.ky;
+            dy = -SPEED * CUI.ky;
         }
         else if (ny > mPlayers[mN].mSpr.position.y) {
             dy = SPEED * CUI.ky;

@@ -23,7 +23,7 @@ public class scrSTART : MonoBehaviour {
 			GXGame.InitCloud();
 
 			news = GXGame.loadField("game_news","game_id","any","news");
-			if (news!="-"){
+			if (news!=GXGame.NIL){
 				Debug.Log(news);
 				Debug.Log(CUI.er(news));
 			}
