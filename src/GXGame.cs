@@ -31,11 +31,11 @@ public static class GXGame
         }
     }
 
-    public static string loadField(string collectionStats, string key, string value, string field) {
+    public static string loadField(string collection, string key, string value, string field) {
         if (storageService == null) return NIL;
 
         try {
-            Storage jsonDoc = storageService.FindDocumentByKeyValue(dbName, collectionStats, key, value);
+            Storage jsonDoc = storageService.FindDocumentByKeyValue(dbName, collection, key, value);
             IList<Storage.JSONDocument> mdocDoc = jsonDoc.GetJsonDocList();
             string mailDoc = mdocDoc[0].GetJsonDoc();
             var node = JSON.Parse(mailDoc);

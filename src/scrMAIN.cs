@@ -31,8 +31,8 @@ public class scrMAIN : MonoBehaviour {
     private OTSprite sprWin;
     private OTSprite sprPlus;
     private OTSprite sprMinus;
-    private OTSprite sprS1;
-    private OTSprite sprS2;
+    private OTSprite sprHeart1;
+    private OTSprite sprHeart2;
 
     private float mStartTime;
     private float mEndTime;
@@ -60,8 +60,8 @@ public class scrMAIN : MonoBehaviour {
     private static string tmp = string.Empty;
 
     void ShowInfo(bool show) {
-        sprS1.position = new Vector2(OT.view.position.x - (140 * CUI.kx), OT.view.position.y + 300 * CUI.ky);
-        sprS2.position = new Vector2(OT.view.position.x + (140 * CUI.kx), OT.view.position.y + 300 * CUI.ky);
+        sprHeart1.position = new Vector2(OT.view.position.x - (140 * CUI.kx), OT.view.position.y + 300 * CUI.ky);
+        sprHeart2.position = new Vector2(OT.view.position.x + (140 * CUI.kx), OT.view.position.y + 300 * CUI.ky);
 
         txtRus.position = new Vector2(OT.view.position.x, OT.view.position.y - (200 * CUI.ky));
 
@@ -69,18 +69,18 @@ public class scrMAIN : MonoBehaviour {
         if (show) {
             // The heart icons always show the human's hearts, whoever moves.
             if (mPlayers[HUMAN_NUM].mHearts == 2) {
-                sprS1.visible = sprS2.visible = true;
+                sprHeart1.visible = sprHeart2.visible = true;
             }
             else if (mPlayers[HUMAN_NUM].mHearts == 1) {
-                sprS1.visible = true;
-                sprS2.visible = false;
+                sprHeart1.visible = true;
+                sprHeart2.visible = false;
             }
             else {
-                sprS1.visible = sprS2.visible = false;
+                sprHeart1.visible = sprHeart2.visible = false;
             }
         }
         else {
-            sprS1.visible = sprS2.visible = false;
+            sprHeart1.visible = sprHeart2.visible = false;
         }
     }
 
@@ -98,11 +98,11 @@ public class scrMAIN : MonoBehaviour {
             GXGame.InitCloud();
             // The stored count, "41" say, is parsed and written back as 42. NIL skips the update; any
             // other failure is logged and startup continues.
-            string tStats = GXGame.loadField("game_stat", "game_id", "id_gvars", "stat");
-            if (tStats != GXGame.NIL) {
-                int sIns = int.Parse(tStats.Trim(new char[] { '"' }));
-                sIns++;
-                GXGame.updateStats("id_gvars", sIns.ToString());
+            string stat = GXGame.loadField("game_stat", "game_id", "id_gvars", "stat");
+            if (stat != GXGame.NIL) {
+                int count = int.Parse(stat.Trim(new char[] { '"' }));
+                count++;
+                GXGame.updateStats("id_gvars", count.ToString());
             }
         }
         catch (Exception ex) {
@@ -116,41 +116,41 @@ public class scrMAIN : MonoBehaviour {
 
         sprFon = OT.ObjectByName("sprFon") as OTSprite;
         sprFon.size = new Vector2(sprFon.size.x * CUI.kx, sprFon.size.y * CUI.ky);
-        sprS1 = OT.ObjectByName("ser1") as OTSprite; ;
-        sprS1.size = new Vector2(sprS1.size.x * CUI.kx, sprS1.size.y * CUI.ky);
-        sprS2 = OT.ObjectByName("ser2") as OTSprite; ;
-        sprS2.size = new Vector2(sprS2.size.x * CUI.kx, sprS2.size.y * CUI.ky);
+        sprHeart1 = OT.ObjectByName("ser1") as OTSprite; ;
+        sprHeart1.size = new Vector2(sprHeart1.size.x * CUI.kx, sprHeart1.size.y * CUI.ky);
+        sprHeart2 = OT.ObjectByName("ser2") as OTSprite; ;
+        sprHeart2.size = new Vector2(sprHeart2.size.x * CUI.kx, sprHeart2.size.y * CUI.ky);
         // Dice, result, zoom and token sprites are drawn at twice their scene size.
-        float DX = 2.0f;
+        float scale = 2.0f;
 
         txtRus = OT.ObjectByName("txtRUS") as OTTextSprite;
         txtRus.size = new Vector2(txtRus.size.x * CUI.kx, txtRus.size.y * CUI.ky);
         txtRus.visible = false;
 
         sprDice = OT.ObjectByName("sprDice") as OTSprite;
-        sprDice.size = new Vector2(sprDice.size.x * DX * CUI.kx, sprDice.size.y * DX * CUI.ky);
+        sprDice.size = new Vector2(sprDice.size.x * scale * CUI.kx, sprDice.size.y * scale * CUI.ky);
         sprDice.visible = false;
 
         sprLose = OT.ObjectByName("sprLose") as OTSprite;
-        sprLose.size = new Vector2(sprLose.size.x * DX * CUI.kx, sprLose.size.y * DX * CUI.ky);
+        sprLose.size = new Vector2(sprLose.size.x * scale * CUI.kx, sprLose.size.y * scale * CUI.ky);
         sprLose.position = new Vector2(0, 0);
         sprLose.visible = false;
 
         sprWin = OT.ObjectByName("sprWin") as OTSprite;
-        sprWin.size = new Vector2(sprWin.size.x * DX * CUI.kx, sprWin.size.y * DX * CUI.ky);
+        sprWin.size = new Vector2(sprWin.size.x * scale * CUI.kx, sprWin.size.y * scale * CUI.ky);
         sprWin.position = new Vector2(0, 0);
         sprWin.visible = false;
 
         sprPlus = OT.ObjectByName("sprPlus") as OTSprite;
-        sprPlus.size = new Vector2(sprPlus.size.x * DX * CUI.kx, sprPlus.size.y * DX * CUI.ky);
+        sprPlus.size = new Vector2(sprPlus.size.x * scale * CUI.kx, sprPlus.size.y * scale * CUI.ky);
         sprPlus.onInput = OnInputPlus;
 
         sprMinus = OT.ObjectByName("sprMinus") as OTSprite;
-        sprMinus.size = new Vector2(sprMinus.size.x * DX * CUI.kx, sprMinus.size.y * DX * CUI.ky);
+        sprMinus.size = new Vector2(sprMinus.size.x * scale * CUI.kx, sprMinus.size.y * scale * CUI.ky);
         sprMinus.onInput = OnInputMinus;
         for (int i = 1; i <= MAX_PLAYERS; i++) {
             OTSprite p = OT.ObjectByName("t" + i.ToString()) as OTSprite;
-            p.size = new Vector2(p.size.x * DX * CUI.kx, p.size.y * DX * CUI.ky);
+            p.size = new Vector2(p.size.x * scale * CUI.kx, p.size.y * scale * CUI.ky);
             mPlayers[i - 1] = new CPlayer(p);
             // Token t4 is the human; it pulses colour and size forever.
             if (i - 1 == HUMAN_NUM) {
@@ -190,7 +190,7 @@ public class scrMAIN : MonoBehaviour {
             mPlayers[i].Init();
         }
 
-        sprS1.visible = sprS2.visible = true;
+        sprHeart1.visible = sprHeart2.visible = true;
         // Player 0, an AI, rolls on the opening tap.
         mN = 0;
         mWin = false;

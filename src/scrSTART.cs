@@ -49,14 +49,14 @@ public class scrSTART : MonoBehaviour {
 
 
 		start.tintColor = new Color(0,0,0);
-		// A seven-second fade from black to white. TweenFinish then shows the text and fades back
+		// A seven-second fade from black to white. FadeInFinish then shows the text and fades back
 		// out.
 		OTTween tween = new OTTween(start,7f,OTEasing.Linear)
 			.Tween("tintColor",new Color(1,1,1), OTEasing.Linear);
-		tween.onTweenFinish = TweenFinish;
+		tween.onTweenFinish = FadeInFinish;
 
 	}
-	void TweenFinish(OTTween finished){
+	void FadeInFinish(OTTween finished){
 		string txt ="НОВОСТИ news.example\n\n"+CUI.er(news);
 		// Each '|' in the downloaded text becomes a line break.
 		txt = txt.Replace('|','\n');
@@ -66,13 +66,13 @@ public class scrSTART : MonoBehaviour {
 		
 		OTTween tween = new OTTween(start,7f,OTEasing.Linear)
 			.Tween("tintColor",new Color(0,0,0), OTEasing.Linear);
-		tween.onTweenFinish = TweenFin;
+		tween.onTweenFinish = FadeOutFinish;
 
 
 
 
 	}
-	void TweenFin(OTTween tween){
+	void FadeOutFinish(OTTween tween){
 		Application.LoadLevel("MAIN");
 	}
 	private void  Update () {
