@@ -35,10 +35,8 @@ public static class GXGame
         if (storageService == null) return NIL;
 
         try {
-            Storage jsonDoc = storageService.FindDocumentByKeyValue(dbName, collection, key, value);
-            IList<Storage.JSONDocument> mdocDoc = jsonDoc.GetJsonDocList();
-            string mailDoc = mdocDoc[0].GetJsonDoc();
-            var node = JSON.Parse(mailDoc);
+            Storage result = storageService.FindDocumentByKeyValue(dbName, collection, key, value);
+            var node = JSON.Parse(result.GetJsonDocList()[0].GetJsonDoc());
             return node[field].Value;
         }
         catch(App42Exception ex ) {

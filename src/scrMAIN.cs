@@ -57,8 +57,6 @@ public class scrMAIN : MonoBehaviour {
     public static int[,] points = new int[,] {
 		{890, -1515}, {750, -1540}, {690, -1540}, {640, -1540}, {590, -1540}, {540, -1540}, {485, -1540}, {460, -1490}, {465, -1430}, {410, -1405}, {355, -1410}, {345, -1575}, {345, -1555}, {300, -1550}, {240, -1555}, {190, -1555}, {140, -1555}, {80, -1555}, {30, -1535}, {30, -1470}, {35, -1410}, {75, -1370}, {125, -1370}, {170, -1370}, {230, -1365}, {230, -1300}, {270, -1250}, {325, -1250}, {380, -1250}, {435, -1250}, {490, -1250}, {545, -1250}, {610, -1250}, {640, -1295}, {680, -1335}, {725, -1355}, {780, -1355}, {830, -1345}, {875, -1310}, {900, -1250}, {910, -1195}, {920, -1130}, {880, -1090}, {835, -1065}, {780, -1070}, {720, -1050}, {670, -1045}, {620, -1040}, {565, -1040}, {510, -1040}, {455, -1040}, {410, -1040}, {340, -1040}, {290, -1050}, {230, -1050}, {170, -1050}, {125, -1050}, {70, -1050}, {40, -1000}, {45, -940}, {45, -885}, {100, -835}, {150, -820}, {195, -875}, {245, -750}, {295, -740}, {345, -730}, {400, -750}, {440, -775}, {475, -820}, {525, -835}, {590, -835}, {655, -835}, {705, -835}, {755, -835}, {810, -835}, {865, -835}, {890, -780}, {890, -710}, {890, -650}, {890, -590}, {890, -525}, {890, -460}, {890, -405}, {890, -340}, {890, -275}, {890, -220}, {840, -180}, {790, -165}, {730, -185}, {695, -250}, {690, -330}, {695, -390}, {700, -450}, {700, -520}, {685, -580}, {640, -610}, {590, -605}, {540, -590}, {495, -555}, {440, -530}, {385, -520}, {330, -520}, {280, -510}, {230, -515}, {175, -520}, {115, -520}, {70, -490}, {60, -430}, {50, -375}, {70, -315}, {120, -290}, {170, -280}, {200, -240}, {250, -215}, {300, -200}, {355, -200}, {405, -200}, {460, -190}, {500, -150}, {450, -100}};
 
-    private static string tmp = string.Empty;
-
     void ShowInfo(bool show) {
         sprHeart1.position = new Vector2(OT.view.position.x - (140 * CUI.kx), OT.view.position.y + 300 * CUI.ky);
         sprHeart2.position = new Vector2(OT.view.position.x + (140 * CUI.kx), OT.view.position.y + 300 * CUI.ky);
@@ -91,7 +89,7 @@ public class scrMAIN : MonoBehaviour {
 
     void Start() {
         // Installed before the cloud calls below, so their HTTPS requests go through it.
-        System.Net.ServicePointManager.ServerCertificateValidationCallback = new System.Net.Security.RemoteCertificateValidationCallback(Validator);
+        ServicePointManager.ServerCertificateValidationCallback = Validator;
 
 
         try {
@@ -116,9 +114,9 @@ public class scrMAIN : MonoBehaviour {
 
         sprFon = OT.ObjectByName("sprFon") as OTSprite;
         sprFon.size = new Vector2(sprFon.size.x * CUI.kx, sprFon.size.y * CUI.ky);
-        sprHeart1 = OT.ObjectByName("ser1") as OTSprite; ;
+        sprHeart1 = OT.ObjectByName("ser1") as OTSprite;
         sprHeart1.size = new Vector2(sprHeart1.size.x * CUI.kx, sprHeart1.size.y * CUI.ky);
-        sprHeart2 = OT.ObjectByName("ser2") as OTSprite; ;
+        sprHeart2 = OT.ObjectByName("ser2") as OTSprite;
         sprHeart2.size = new Vector2(sprHeart2.size.x * CUI.kx, sprHeart2.size.y * CUI.ky);
         // Dice, result, zoom and token sprites are drawn at twice their scene size.
         float scale = 2.0f;
